@@ -37,7 +37,7 @@ namespace Evvinor.AuthServer.Application
         /// <param name="credentials"></param>
         public ApplicationService(UsernameAndPassword credentials)
         {
-            urlBase = "https://erp-host.example/erp/api/v1.0/";
+            urlBase = Authentication.AuthenticationService.UrlBase;
             url = urlBase + "Cadastro/Aplicacao/Aplicacao";
             Credentials = credentials;
         }
