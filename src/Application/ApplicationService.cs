@@ -151,9 +151,9 @@ namespace Evvinor.AuthServer.Application
 
             var apiResponse = await ProcessResponseAsync<ApplicationApiResponse>(response);
 
-            // Any envelope that reaches this line already has Success true, because false throws
-            // above.
-            return apiResponse.Success;
+            // A 204 carries no envelope and means the delete succeeded; any envelope that reaches
+            // this line already has Success true, because false throws above.
+            return response.StatusCode == HttpStatusCode.NoContent || apiResponse.Success;
         }
 
         /// <summary>

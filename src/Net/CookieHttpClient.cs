@@ -25,7 +25,7 @@ namespace Evvinor.AuthServer.Net
             AllowAutoRedirect = false
         };
 
-        public CookieHttpClient() : base(handler)
+        public CookieHttpClient() : base(handler, disposeHandler: false)
         {
             // Raised from the HttpClient default of 100 seconds.
             Timeout = TimeSpan.FromHours(1);

@@ -97,7 +97,7 @@ entity.MapDelete("/", (long id) =>
     lock (applications)
     {
         return applications.RemoveAll(a => a.ID == id) > 0
-            ? Results.Json(Envelope(true, 200, "Application deleted."))
+            ? Results.NoContent()
             : Results.Json(Envelope(false, 404, $"Application {id} not found."));
     }
 });
