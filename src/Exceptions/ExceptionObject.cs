@@ -161,7 +161,7 @@ namespace Evvinor.AuthServer.Exceptions
                 throw new ArgumentException($"'{nameof(json)}' cannot be null or whitespace.", nameof(json));
             }
 
-            var jobj = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(json);
+            var jobj = JsonConvert.DeserializeObject<JObject>(json);
 
             // A missing or non-numeric status leaves Status at 0 instead of failing.
             _ = long.TryParse(jobj["status"]?.ToString(), out long status);
