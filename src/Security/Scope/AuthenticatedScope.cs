@@ -40,20 +40,19 @@ namespace Evvinor.AuthServer.Security.Scope
             // The token is only parsed, not validated. First throws if it has no "exp" claim, and
             // long.Parse throws if the value is not an integer.
             var tokenExp = jwtSecurityToken.Claims.First(claim => claim.Type.Equals("exp")).Value;
-            var ticks = long.Parse(tokenExp);
 
-            return ticks;
+            return long.Parse(tokenExp);
         }
 
-        private static bool ValidateIatExpiration(string token)
+        private static bool ValidateExpiration(string token)
         {
             if (string.IsNullOrWhiteSpace(token))
             {
                 return false;
             }
 
-            var tokenTicks = GetTokenExpirationTime(token);
-            var tokenDate = DateTimeOffset.FromUnixTimeSeconds(tokenTicks).UtcDateTime;
+            var expirationSeconds = GetTokenExpirationTime(token);
+            var tokenDate = DateTimeOffset.FromUnixTimeSeconds(expirationSeconds).UtcDateTime;
             var now = DateTime.Now.ToUniversalTime();
 
             // An empty token counts as expired. A token stays usable up to and including its exp
@@ -122,7 +121,7 @@ namespace Evvinor.AuthServer.Security.Scope
                     if (contexts.TryGetValue(authenticationToken.AppId, out var context) &&
                         context != null &&
                         !context.Disposed &&
-                        ValidateIatExpiration(context.Token))
+                        ValidateExpiration(context.Token))
                     {
                         Type = context.Type;
                         Token = context.Token;
